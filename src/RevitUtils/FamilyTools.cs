@@ -346,9 +346,9 @@ namespace RevitUtils
                             string typeId = id.ToString();
                             if (typeId != "-1")
                             {
-                                // Element ids are resolved in the active document. -1 means no
-                                // element and adds no text.
-                                string type = RevitDoc.GetElement(new ElementId(Int32.Parse(typeId))).Name;
+                                // Element ids are resolved in the opened family document. -1
+                                // means no element and adds no text.
+                                string type = tempDoc.GetElement(new ElementId(Int32.Parse(typeId))).Name;
                                 tx += type;
                             }
                             break;
