@@ -149,7 +149,7 @@ namespace Autodesk.Revit.DB
         {
             foreach (string line in File.ReadAllLines(path))
             {
-                Match m = Entry.Match(line.TrimEnd('\r'));
+                Match m = Entry.Match(line);
                 if (m.Success)
                 {
                     yield return new[] { m.Groups[1].Value }.Concat(m.Groups[2].Value.Split(';').Select(f => f.Trim())).ToArray();

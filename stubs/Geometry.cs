@@ -115,7 +115,6 @@ namespace Autodesk.Revit.DB
     public class Line : Curve
     {
         public bool IsBound { get; private set; }
-        public XYZ Origin => Points[0];
         public XYZ Direction => (Points[1] - Points[0]).Normalize();
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
