@@ -26,6 +26,9 @@ namespace Autodesk.Revit.DB
 
         public string PathName { get; }
         public bool IsFamilyDocument { get; }
+        internal ApplicationServices.Application Application { get; set; }
+        /// <summary>True while a transaction is open in this document.</summary>
+        internal bool IsModifiable { get; set; }
         public FamilyManager FamilyManager { get; }
         public Creation.Document Create { get; }
 
@@ -61,9 +64,14 @@ namespace Autodesk.Revit.DB
             return deleted.Select(e => e.Id).ToList();
         }
 
+        /// <summary>Closes the document in its application; the stand-in never writes a file back.</summary>
         public void Close(bool saveModified)
         {
-            // The stand-in keeps nothing open and never writes a file back.
+            if (Application != null)
+            {
+                Application.RefuseWhileModifiable();
+                Application.Documents.Remove(this);
+            }
         }
 
         #region Loading families
@@ -243,16 +251,22 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>Start notes the document's elements; RollBack, or Dispose without Commit, puts them back.</summary>
+    public enum TransactionStatus { Uninitialized, Started, Committed, RolledBack }
+
+    /// <summary>Start notes the document's elements; RollBack, or Dispose without Commit, puts them back.
+    /// One transaction at a time is open in a document.</summary>
     public class Transaction : IDisposable
     {
         private readonly Document document;
         private List<Element> noted;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
 
         public Transaction(Document document, string name)
         {
             this.document = document;
         }
+
+        public TransactionStatus GetStatus() => status;
 
         public void Start()
         {
@@ -260,27 +274,43 @@ namespace Autodesk.Revit.DB
             {
                 throw new Exceptions.InvalidOperationException("A transaction needs a document to start.");
             }
+            if (document.IsModifiable)
+            {
+                throw new Exceptions.InvalidOperationException("Another transaction is open in the document.");
+            }
             noted = new List<Element>(document.Elements);
+            document.IsModifiable = true;
+            status = TransactionStatus.Started;
         }
 
         public void Commit()
         {
-            noted = null;
+            End(TransactionStatus.Committed);
         }
 
         public void RollBack()
         {
-            if (noted != null)
+            End(TransactionStatus.RolledBack);
+            document.Elements.Clear();
+            document.Elements.AddRange(noted);
+        }
+
+        private void End(TransactionStatus ended)
+        {
+            if (status != TransactionStatus.Started)
             {
-                document.Elements.Clear();
-                document.Elements.AddRange(noted);
-                noted = null;
+                throw new Exceptions.InvalidOperationException("The transaction has not been started.");
             }
+            document.IsModifiable = false;
+            status = ended;
         }
 
         public void Dispose()
         {
-            RollBack();
+            if (status == TransactionStatus.Started)
+            {
+                RollBack();
+            }
         }
     }
 

@@ -2,6 +2,7 @@
 // the selection and dialogs, without any window. Not Autodesk's code; only what the library calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.ApplicationServices
@@ -11,7 +12,26 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>The running release as digits.</summary>
         public string VersionNumber { get; set; } = "2020";
 
-        public Document OpenDocumentFile(string fileName) => Document.Read(fileName);
+        /// <summary>The documents opened and not yet closed.</summary>
+        public List<Document> Documents { get; } = new List<Document>();
+
+        public Document OpenDocumentFile(string fileName)
+        {
+            RefuseWhileModifiable();
+            Document document = Document.Read(fileName);
+            document.Application = this;
+            Documents.Add(document);
+            return document;
+        }
+
+        /// <summary>No document is opened or closed while a transaction is open in any of them.</summary>
+        internal void RefuseWhileModifiable()
+        {
+            if (Documents.Any(d => d.IsModifiable))
+            {
+                throw new Exceptions.InvalidOperationException("A document cannot be opened or closed while a transaction is open.");
+            }
+        }
     }
 }
 

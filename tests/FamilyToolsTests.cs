@@ -45,10 +45,16 @@ namespace RevitUtils.Tests
             RevitTools.DoTransaction(() => Level.Create(doc, 1), "Add level");
             RevitTools.DoTransaction(() => Level.Create(doc, 2), false);
             RevitTools.DoTransaction(() => { Level.Create(doc, 3); throw new ArgumentException("No room here"); });
+            using (Transaction open = new Transaction(doc, "Open"))
+            {
+                open.Start();
+                RevitTools.DoTransaction(() => Level.Create(doc, 4));
+            }
             RevitTools.ShowMessageBox("Saved");
 
             Assert.Equal(new[] { 0, 1 }, Levels(doc));
-            Assert.Equal("Error: No room here" + Environment.NewLine + "Information: Saved" + Environment.NewLine, output.ToString());
+            Assert.Equal("Error: No room here" + Environment.NewLine + "Error: Another transaction is open in the document." + Environment.NewLine
+                + "Information: Saved" + Environment.NewLine, output.ToString());
         }
 
         // Job 2
@@ -68,6 +74,7 @@ namespace RevitUtils.Tests
             Assert.Equal(Result.Failed, FamilyTools.ExcecuteLoadFamily(Path.Combine(Folder, "Missing.rfa")));
             Assert.Equal("Table", FamilyTools.LoadFamilyFromRfaFile(Write("Table.rfa")).Name);
             Assert.Null(FamilyTools.LoadFamilyFromRfaFile(Write("Other.rvt")));
+            Assert.Equal(new[] { doc }, RevitTools.RevitApp.Documents);
             Document chair = RevitTools.RevitApp.OpenDocumentFile(Write("Chair.rfa"));
             Assert.Same(FamilyTools.LoadFamily(chair, doc), FamilyTools.GetMyFamilyFromFile("Chair.rfa").Family);
             bool ran = false;
@@ -115,10 +122,12 @@ namespace RevitUtils.Tests
             MyFamily family = FamilyTools.GetMyFamilyFromFile(WriteDoor());
 
             family.OpenDocument();
+            Document familyDoc = family.FamilyDocument;
             Assert.True(family.IsOpenedDocument);
-            Assert.True(family.FamilyDocument.IsFamilyDocument);
+            Assert.True(familyDoc.IsFamilyDocument);
             family.CloseDocument();
             Assert.False(family.IsOpenedDocument);
+            Assert.DoesNotContain(familyDoc, RevitTools.RevitApp.Documents);
         }
 
         // Job 6
@@ -172,6 +181,12 @@ namespace RevitUtils.Tests
 
             Assert.Equal(new[] { "PG_CONSTRAINTS Panels 1", "PG_GEOMETRY Height 2100", "PG_GEOMETRY Width 900", "PG_IDENTITY_DATA Mark D1", "PG_MATERIALS Material Oak" },
                 set.List.Select(p => p.Group + " " + p.Key + " " + p.Value));
+
+            // A type of a family document names elements of that document.
+            Write("Handle.rfa", "Parameter: Material; ElementId; PG_MATERIALS", "Type: Lever; Material=Brass");
+            Document familyDoc = RevitTools.RevitApp.OpenDocumentFile(Write("Cabinet.rfa", "Nested: Handle.rfa"));
+            FamilySymbol lever = FamilyTools.GetFamilySymbolFromFamilyDocument(familyDoc).Single();
+            Assert.Equal("Brass", FamilyTools.GetParametersFromFamilySymbol(lever).List.Single().Value);
         }
 
         // Job 9

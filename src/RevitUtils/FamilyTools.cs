@@ -25,8 +25,9 @@ namespace RevitUtils
         /// <returns></returns>
         public static Family LoadFamilyFromRfaFile(string rfaFile)
         {
-            // Opens the file as a separate document. Only a family document is loaded into the
-            // active document; anything else, or any load error, yields null.
+            // Opens the file as a separate document, closed again before returning. Only a family
+            // document is loaded into the active document; anything else, or any load error,
+            // yields null.
             Document tempDoc = RevitApp.OpenDocumentFile(rfaFile);
             Family fm = null;
             if (tempDoc.IsFamilyDocument == true)
@@ -39,6 +40,7 @@ namespace RevitUtils
                 {
                 }
             }
+            tempDoc.Close(false);
             return fm;
         }
 
@@ -236,7 +238,7 @@ namespace RevitUtils
         public static ParaSet GetParametersFromFamilySymbol(FamilySymbol fs)
         {
             ParaSet set = new ParaSet();
-            Document doc = RevitDoc;
+            Document doc = fs.Document;
             // One entry per parameter, in ParametersMap order; nothing is sorted here.
             foreach (Parameter p in fs.ParametersMap)
             {
@@ -252,11 +254,11 @@ namespace RevitUtils
                         break;
                     case StorageType.ElementId:
                         string id = p.AsElementId().IntegerValue.ToString();
-                        // -1 is the id of no element; the entry then keeps a null Value.
-                        if (id != "-1")
+                        // Negative ids, -1 for no element and those of built-in items, name no
+                        // element; the entry then keeps a null Value.
+                        if (Int32.Parse(id) > -1)
                         {
-                            // The id is resolved in the active document, not in the document that
-                            // owns fs.
+                            // The id is resolved in the document that owns fs.
                             temp.Value = doc.GetElement(new ElementId(Int32.Parse(id))).Name;
                         }
                         break;
@@ -322,8 +324,8 @@ namespace RevitUtils
 
         public static void Test(string rfaFile)
         {
-            // Opens the file as its own document and shows every associated parameter of every
-            // family parameter in one dialog.
+            // Opens the file as its own document, closed again once read, and shows every
+            // associated parameter of every family parameter in one dialog.
             Document tempDoc = RevitApp.OpenDocumentFile(rfaFile);
             FamilyManager manager = tempDoc.FamilyManager;
             string tx = "";
@@ -344,10 +346,10 @@ namespace RevitUtils
                         case StorageType.ElementId:
                             var id = p.AsElementId().IntegerValue;
                             string typeId = id.ToString();
-                            if (typeId != "-1")
+                            if (id > -1)
                             {
-                                // Element ids are resolved in the opened family document. -1
-                                // means no element and adds no text.
+                                // Element ids are resolved in the opened family document.
+                                // Negative ids name no element and add no text.
                                 string type = tempDoc.GetElement(new ElementId(Int32.Parse(typeId))).Name;
                                 tx += type;
                             }
@@ -360,6 +362,7 @@ namespace RevitUtils
                     }
                 }
             }
+            tempDoc.Close(false);
             ShowMessageBox(tx, "Information");
         }
 

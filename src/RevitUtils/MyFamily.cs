@@ -28,13 +28,17 @@ namespace RevitUtils
         /// </summary>
         public void OpenDocument()
         {
-            // Runs inside DoTransaction on the active document, so an error is shown in a dialog
-            // and FamilyDocument keeps its previous value.
-            RevitTools.DoTransaction(() =>
+            // Revit opens no document while a transaction is open, so no transaction is used. An
+            // error is shown in a dialog and FamilyDocument keeps its previous value.
+            try
             {
                 FamilyDocument = RevitTools.RevitApp.OpenDocumentFile(FamilyRfaFile);
-            });
-            
+            }
+            catch (System.Exception ex)
+            {
+                TaskDialog.Show("Error", ex.Message);
+            }
+
         }
 
         /// <summary>
@@ -44,14 +48,19 @@ namespace RevitUtils
         {
             if (this.IsOpenedDocument)
             {
-                RevitTools.DoTransaction(() =>
+                // Revit closes no document while a transaction is open, so no transaction is used.
+                // The reference is cleared only once the document is closed; an error is shown in a
+                // dialog.
+                try
                 {
                     // false closes the family document without saving changes.
                     FamilyDocument.Close(false);
-                });
-                // Cleared even if closing failed, since DoTransaction shows the error and does not
-                // rethrow.
-                FamilyDocument = null;
+                    FamilyDocument = null;
+                }
+                catch (System.Exception ex)
+                {
+                    TaskDialog.Show("Error", ex.Message);
+                }
             }
         }
 

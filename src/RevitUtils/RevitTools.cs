@@ -68,8 +68,8 @@ namespace RevitUtils
         /// <param name="commit">事务是否完成。若commit为false，则操作会被撤回</param>
         public static void DoTransaction(Action action, string transactionName, bool commit=true)
         {
-            // Any exception from action is caught. The transaction is rolled back, the message
-            // shown in a dialog, and nothing is rethrown.
+            // Any exception from Start or action is caught. A started transaction is rolled back,
+            // the message shown in a dialog, and nothing is rethrown.
             using (Transaction t = new Transaction(RevitDoc, transactionName))
             {
                 try
@@ -85,7 +85,10 @@ namespace RevitUtils
                 }
                 catch (Exception ex)
                 {
-                    t.RollBack();
+                    if (t.GetStatus() == TransactionStatus.Started)
+                    {
+                        t.RollBack();
+                    }
                     TaskDialog.Show("Error", ex.Message);
                 }
             }
