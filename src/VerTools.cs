@@ -21,14 +21,12 @@ public class VerTools
     
     public static FormatOptions GetFormatOption(Document doc, UnitType unitType)
     {
-        FormatOptions lengthOptions = doc.GetUnits().GetFormatOptions(unitType);
-        return lengthOptions;
+        return doc.GetUnits().GetFormatOptions(unitType);
     }
 
     public static DisplayUnitType GetDisplayUnitType(FormatOptions options)
     {
-        DisplayUnitType type = options.DisplayUnits;
-        return type;
+        return options.DisplayUnits;
     }
     
     /// <summary>
@@ -36,8 +34,7 @@ public class VerTools
     /// </summary>
     public static FormatOptions GetLengthUnitOptions(Document doc)
     {
-        FormatOptions lengthOptions = doc.GetUnits().GetFormatOptions(UnitType.UT_Length);
-        return lengthOptions;
+        return doc.GetUnits().GetFormatOptions(UnitType.UT_Length);
     }
 	
     #endregion
@@ -64,39 +61,39 @@ public class VerTools
 
     public static View3D CreateView3D(Document doc, XYZ dir)
     {
-        FilteredElementCollector a = new FilteredElementCollector(doc);
-        a.OfClass(typeof(ViewFamilyType));
+        FilteredElementCollector collector = new FilteredElementCollector(doc);
+        collector.OfClass(typeof(ViewFamilyType));
         // Collects every 3D view family type; First() takes whichever comes first and throws if
         // the document has none.
-        IEnumerable<ViewFamilyType> b = from elem in a
-                                        where (elem as ViewFamilyType).ViewFamily == ViewFamily.ThreeDimensional
-                                        select elem as ViewFamilyType;
+        IEnumerable<ViewFamilyType> viewFamilyTypes = from elem in collector
+                                                      where (elem as ViewFamilyType).ViewFamily == ViewFamily.ThreeDimensional
+                                                      select elem as ViewFamilyType;
         // The dir argument is never used, so the view keeps the default isometric orientation.
-        return View3D.CreateIsometric(doc, b.First().Id);
+        return View3D.CreateIsometric(doc, viewFamilyTypes.First().Id);
     }
 
 	public static ViewPlan CreateViewPlan(Document doc, String name, Level level, ViewPlanType planType)
     {
-        FilteredElementCollector a = new FilteredElementCollector(doc);
-        a.OfClass(typeof(ViewFamilyType));
+        FilteredElementCollector collector = new FilteredElementCollector(doc);
+        collector.OfClass(typeof(ViewFamilyType));
 
-        IEnumerable<ViewFamilyType> b = null;
+        IEnumerable<ViewFamilyType> viewFamilyTypes = null;
         // Every plan type other than FloorPlan, including area and structural plans, gets a
         // ceiling plan view family type.
         if (planType == ViewPlanType.FloorPlan)
         {
-            b = from elem in a
-                where (elem as ViewFamilyType).ViewFamily == ViewFamily.FloorPlan
-                select elem as ViewFamilyType;
+            viewFamilyTypes = from elem in collector
+                              where (elem as ViewFamilyType).ViewFamily == ViewFamily.FloorPlan
+                              select elem as ViewFamilyType;
         }
         else
         {
-            b = from elem in a
-                where (elem as ViewFamilyType).ViewFamily == ViewFamily.CeilingPlan
-                select elem as ViewFamilyType;
+            viewFamilyTypes = from elem in collector
+                              where (elem as ViewFamilyType).ViewFamily == ViewFamily.CeilingPlan
+                              select elem as ViewFamilyType;
         }
 
-        ViewPlan view = ViewPlan.Create(doc, b.First().Id, level.Id);
+        ViewPlan view = ViewPlan.Create(doc, viewFamilyTypes.First().Id, level.Id);
         // The name must be unique among views, so setting it can throw after the view has already
         // been created.
         view.Name=name; 
@@ -283,8 +280,8 @@ public class VerTools
     {
         // The room is wrapped as a LinkElementId for a room in the host document, not in a linked
         // model.
-        LinkElementId _room = new LinkElementId(r.Id);
-        return doc.NewRoomTag(_room, position, view.Id);
+        LinkElementId roomId = new LinkElementId(r.Id);
+        return doc.NewRoomTag(roomId, position, view.Id);
     }
 
     #endregion
@@ -336,7 +333,7 @@ public class VerTools
 	{
 		// The whole selection is replaced; doc is unused. A null list clears nothing and is passed
 		// through as null.
-		sel.SetElementIds(elemIdSet as ICollection<ElementId>);
+		sel.SetElementIds(elemIdSet);
 	}
     #endregion
 
@@ -362,8 +359,7 @@ public class VerTools
         foreach (ElementId symbolId in family.GetFamilySymbolIds())
         {
             // A symbol id that is not a FamilySymbol adds a null entry to the list.
-            FamilySymbol Symbol = doc.GetElement(symbolId) as FamilySymbol;
-            familySymbols.Add(Symbol);
+            familySymbols.Add(doc.GetElement(symbolId) as FamilySymbol);
         }
         return familySymbols;
     }
@@ -378,9 +374,8 @@ public class VerTools
         // A null element gives a null level instead of throwing.
         if( elem != null )
         {
-           ElementId id = elem.LevelId;
            // Elements without a level have an invalid LevelId, so this returns null for them.
-           return elem.Document.GetElement(id) as Level;
+           return elem.Document.GetElement(elem.LevelId) as Level;
         }
         return null;    
     }
@@ -466,8 +461,7 @@ public class VerTools
     {
         // For a boundary formed by something other than a model element, the id does not resolve
         // and the result is null.
-        ElementId id = bs.ElementId;
-        return doc.GetElement(id);
+        return doc.GetElement(bs.ElementId);
     }
 
     #endregion
