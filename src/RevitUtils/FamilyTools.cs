@@ -171,13 +171,11 @@ namespace RevitUtils
             {
                 if (GetLoadedFamilyByRfaFile(f, out fm))
                 {
-                    LoadedFamily temp = new LoadedFamily(fm, f);
-                    rs.Add(temp);
+                    rs.Add(new LoadedFamily(fm, f));
                 }
                 else
                 {
-                    UnloadedFamily temp = new UnloadedFamily(f);
-                    rs.Add(temp);
+                    rs.Add(new UnloadedFamily(f));
                 }
             }
             return rs;
@@ -253,13 +251,13 @@ namespace RevitUtils
                         temp.Value = p.AsValueString();
                         break;
                     case StorageType.ElementId:
-                        string id = p.AsElementId().IntegerValue.ToString();
+                        ElementId id = p.AsElementId();
                         // Negative ids, -1 for no element and those of built-in items, name no
                         // element; the entry then keeps a null Value.
-                        if (Int32.Parse(id) > -1)
+                        if (id.IntegerValue > -1)
                         {
                             // The id is resolved in the document that owns fs.
-                            temp.Value = doc.GetElement(new ElementId(Int32.Parse(id))).Name;
+                            temp.Value = doc.GetElement(id).Name;
                         }
                         break;
                     case StorageType.String:
@@ -314,10 +312,9 @@ namespace RevitUtils
             // Only the top folder is searched.
             foreach (FileInfo file in folder.GetFiles("*.rfa"))
             {
-                System.Drawing.Image tag = GetImage(file.FullName);
                 // Keys are full paths, so they cannot collide. A value is null when its thumbnail
                 // could not be made.
-                dic.Add(file.FullName, tag);
+                dic.Add(file.FullName, GetImage(file.FullName));
             }
             return dic;
         }
@@ -344,14 +341,12 @@ namespace RevitUtils
                             tx += p.AsValueString();
                             break;
                         case StorageType.ElementId:
-                            var id = p.AsElementId().IntegerValue;
-                            string typeId = id.ToString();
-                            if (id > -1)
+                            ElementId id = p.AsElementId();
+                            if (id.IntegerValue > -1)
                             {
                                 // Element ids are resolved in the opened family document.
                                 // Negative ids name no element and add no text.
-                                string type = tempDoc.GetElement(new ElementId(Int32.Parse(typeId))).Name;
-                                tx += type;
+                                tx += tempDoc.GetElement(id).Name;
                             }
                             break;
                         case StorageType.String:
@@ -418,39 +413,39 @@ namespace RevitUtils
 
                     foreach (var item in paras)
                     {
-                        string pVale = string.Empty;
+                        string pValue = string.Empty;
                         switch (item.StorageType)
                         {
                             case StorageType.Double:
-                                pVale = type.AsValueString(item);
+                                pValue = type.AsValueString(item);
                                 break;
                             case StorageType.ElementId:
                                 ElementId typeId = type.AsElementId(item);
                                 // Negative ids mean no element and give an empty cell.
                                 if (typeId.IntegerValue > -1)
                                 {
-                                    pVale = document.GetElement(typeId).Name;
+                                    pValue = document.GetElement(typeId).Name;
                                 }
                                 else
                                 {
-                                    pVale = string.Empty;
+                                    pValue = string.Empty;
                                 }
                                 break;
                             case StorageType.Integer:
                                 int? value = type.AsInteger(item);
                                 // Null and int.MinValue both become an empty cell.
-                                pVale = value == null ? string.Empty : (value == int.MinValue ? string.Empty : value.ToString());
+                                pValue = value == null ? string.Empty : (value == int.MinValue ? string.Empty : value.ToString());
                                 break;
                             case StorageType.None:
-                                pVale = type.AsValueString(item);
+                                pValue = type.AsValueString(item);
                                 break;
                             case StorageType.String:
-                                pVale = type.AsString(item);
+                                pValue = type.AsString(item);
                                 break;
                             default:
                                 break;
                         }
-                        content.Add(pVale);
+                        content.Add(pValue);
                     }
                     list.Add(content.ToArray());
                 }
