@@ -34,7 +34,6 @@ namespace RevitUtils.Tests
             return new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().Select(l => (int)l.Elevation);
         }
 
-        // Job 1
         [Fact]
         public void DoTransactionCommitsOrRollsBackAndShowsErrors()
         {
@@ -57,7 +56,6 @@ namespace RevitUtils.Tests
                 + "Information: Saved" + Environment.NewLine, output.ToString());
         }
 
-        // Job 2
         [Fact]
         public void LoadsFamilyFiles()
         {
@@ -82,7 +80,6 @@ namespace RevitUtils.Tests
             Assert.True(ran);
         }
 
-        // Job 3
         [Fact]
         public void GetVersionReadsTheYearOrGivesZero()
         {
@@ -91,7 +88,7 @@ namespace RevitUtils.Tests
             Assert.Equal(0, FamilyTools.GetVersion(Path.Combine(Folder, "Missing.rfa")));
         }
 
-        // Job 4: a loaded family is matched ignoring case and spaces; the rest are unloaded.
+        // A loaded family is matched ignoring case and spaces; the rest are unloaded.
         [Fact]
         public void FindsLoadedAndUnloadedFamiliesOfAFolder()
         {
@@ -114,7 +111,6 @@ namespace RevitUtils.Tests
             Assert.IsType<LoadedFamily>(FamilyTools.GetMyFamilyFromFile(door));
         }
 
-        // Job 5
         [Fact]
         public void OpensAndClosesTheFamilyDocument()
         {
@@ -130,7 +126,6 @@ namespace RevitUtils.Tests
             Assert.DoesNotContain(familyDoc, RevitTools.RevitApp.Documents);
         }
 
-        // Job 6
         [Fact]
         public void ReadsViewsAndNestedTypesOfAFamilyDocument()
         {
@@ -144,7 +139,7 @@ namespace RevitUtils.Tests
             Assert.Equal(new[] { "Lever", "Knob" }, FamilyTools.GetFamilySymbolFromFamilyDocument(familyDoc).Select(s => s.Name));
         }
 
-        // Job 7: columns by group, blank-named types skipped, empty cells for missing values.
+        // Columns by group, blank-named types skipped, empty cells for missing values.
         [Fact]
         public void BuildsTheParameterTable()
         {
@@ -169,7 +164,7 @@ namespace RevitUtils.Tests
             Assert.Equal(new[] { "Lamp", null }, rows[1]);
         }
 
-        // Job 8: sorted by group name, then by parameter name.
+        // Sorted by group name, then by parameter name.
         [Fact]
         public void ReadsTheParametersOfALoadedType()
         {
@@ -189,7 +184,6 @@ namespace RevitUtils.Tests
             Assert.Equal("Brass", FamilyTools.GetParametersFromFamilySymbol(lever).List.Single().Value);
         }
 
-        // Job 9
         [Fact]
         public void MakesThumbnailsFromThePngPreview()
         {
@@ -215,7 +209,6 @@ namespace RevitUtils.Tests
             Assert.Equal(new Size(150, 150), images[preview].Size);
         }
 
-        // Job 10
         [Fact]
         public void TestShowsAssociatedParametersAndValues()
         {
@@ -233,7 +226,6 @@ namespace RevitUtils.Tests
             Assert.Equal("Information: Length\t 900Finish\t Oak" + Environment.NewLine, output.ToString());
         }
 
-        // Job 11
         [Fact]
         public void OpensAFamilyFileAndPlacesAnInstance()
         {
@@ -249,7 +241,6 @@ namespace RevitUtils.Tests
             Assert.True(RevitTools.RevitDoc.IsFamilyDocument);
         }
 
-        // Job 12
         [Fact]
         public void FindsTypesOfAFamily()
         {
@@ -261,7 +252,6 @@ namespace RevitUtils.Tests
             Assert.Equal(new[] { "900 x 2100", "1800 x 2100" }, FamilyTools.GetFamilySymbolsFromFamily(door).Select(s => s.Name));
         }
 
-        // Job 13
         [Fact]
         public void ReloadingAddsNewTypesAndKeepsTheProjectsValues()
         {

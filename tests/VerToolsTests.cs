@@ -35,7 +35,6 @@ namespace RevitUtils.Tests
             Assert.Equal(new[] { x, y, z }, new[] { point.X, point.Y, point.Z }, (a, b) => Math.Abs(a - b) < 1e-9);
         }
 
-        // Job 14
         [Fact]
         public void ReadsTheLengthUnits()
         {
@@ -43,7 +42,6 @@ namespace RevitUtils.Tests
             Assert.Equal(DisplayUnitType.DUT_MILLIMETERS, VerTools.GetDisplayUnitType(VerTools.GetFormatOption(doc, UnitType.UT_Length)));
         }
 
-        // Job 15
         [Fact]
         public void FindsElementsLevelsParametersAndTypes()
         {
@@ -62,7 +60,7 @@ namespace RevitUtils.Tests
             Assert.Same(geometry, VerTools.GetGeometryElement(geometry));
         }
 
-        // Job 16: FloorPlan takes the floor plan type, the others the ceiling plan type.
+        // FloorPlan takes the floor plan type, the others the ceiling plan type.
         [Fact]
         public void CreatesViews()
         {
@@ -80,7 +78,6 @@ namespace RevitUtils.Tests
             Assert.Equal("Level 2 Ceiling", ceiling.Name);
         }
 
-        // Job 17
         [Fact]
         public void CreatesWalls()
         {
@@ -93,7 +90,7 @@ namespace RevitUtils.Tests
             Assert.Equal(Named<Level>("Level 1").Id, generic.LevelId);
         }
 
-        // Job 18: deleting a level deletes what stands on it.
+        // Deleting a level deletes what stands on it.
         [Fact]
         public void HidesAndDeletesElements()
         {
@@ -117,7 +114,7 @@ namespace RevitUtils.Tests
             Assert.Null(doc.GetElement(wall.Id));
         }
 
-        // Job 19: CreateArc passes the lower angle first.
+        // CreateArc passes the lower angle first.
         [Fact]
         public void BuildsCurvesAndTransforms()
         {
@@ -147,7 +144,6 @@ namespace RevitUtils.Tests
             AssertPoint(0, 0, 1, VerTools.GetSketchPlaneNormal(SketchPlane.Create(doc, Plane)));
         }
 
-        // Job 20
         [Fact]
         public void ReadsSketchAndReferencePlanes()
         {
@@ -161,7 +157,6 @@ namespace RevitUtils.Tests
             AssertPoint(0, 0, 10, VerTools.GetLevelPlaneReference(level).GlobalPoint);
         }
 
-        // Job 21
         [Fact]
         public void ChangesTheSelection()
         {
@@ -177,7 +172,6 @@ namespace RevitUtils.Tests
             Assert.Empty(selection.GetElementIds());
         }
 
-        // Job 22
         [Fact]
         public void CreatesLevelsAndGrids()
         {
@@ -194,7 +188,6 @@ namespace RevitUtils.Tests
             Assert.Equal(new[] { 0.0, 30.0 }, new[] { grid.BottomElevation, grid.TopElevation });
         }
 
-        // Job 23
         [Fact]
         public void TagsRoomsAndReadsBoundarySegments()
         {
