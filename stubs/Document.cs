@@ -67,11 +67,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Closes the document in its application; the stand-in never writes a file back.</summary>
         public void Close(bool saveModified)
         {
-            if (Application != null)
-            {
-                Application.RefuseWhileModifiable();
-                Application.Documents.Remove(this);
-            }
+            Application.RefuseWhileModifiable();
+            Application.Documents.Remove(this);
         }
 
         #region Loading families
